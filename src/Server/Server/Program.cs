@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
-using System.Data.Entity.Validation;
 using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
@@ -38,7 +36,7 @@ namespace Server
                     {
                         
 
-                        string NameFuel = request.RawUrl.Split('=')[1];
+                        string NameFuel = WebUtility.UrlDecode(request.RawUrl.Split('=')[1]);
                         HttpListenerResponse response = context.Response;
                         var companyList = new List<RootFuelInStation>();
 
@@ -153,6 +151,7 @@ namespace Server
                                     Price = item.Price
                                 };
                                 db.FuelTypeOnGasStation.Add(FuelTypeOnGasStation);
+                                db.Entry(FuelTypeOnGasStation).Reference(x => x.FuelType).Load();
                             }
                             db.SaveChanges();
                         }
@@ -176,6 +175,7 @@ namespace Server
                                         Price = item.Price
                                     };
                                     db.FuelTypeOnGasStation.Add(FuelTypeOnGasStation);
+                                    db.Entry(FuelTypeOnGasStation).Reference(x => x.FuelType).Load();
 
                                 }
                                 else
