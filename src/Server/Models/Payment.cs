@@ -10,5 +10,6 @@ namespace Server
         public string TransactionCode { get; set; }
     
         public virtual Card Card { get; set; }
+        public virtual Refueling Refueling { get; set; }
     }
 }

@@ -25,7 +25,7 @@ namespace Server
             modelBuilder.Entity<Refueling>().HasOne(x => x.Car).WithMany().HasForeignKey(x => x.IDCar);
             modelBuilder.Entity<Refueling>().HasOne(x => x.DataOfCamera).WithMany().HasForeignKey(x => x.IDDataOfCamera);
             modelBuilder.Entity<Refueling>().HasOne(x => x.RefuelingGun).WithMany(x => x.Refueling).HasForeignKey(x => x.IDRefulingGun);
-            modelBuilder.Entity<Refueling>().HasMany(x => x.Payment).WithOne().HasForeignKey(x => x.IDRefueling);
+            modelBuilder.Entity<Refueling>().HasMany(x => x.Payment).WithOne(x => x.Refueling).HasForeignKey(x => x.IDRefueling);
             modelBuilder.Entity<Payment>().HasOne(x => x.Card).WithMany().HasForeignKey(x => x.IDCard);
             modelBuilder.Entity<Car>().HasOne(x => x.Client).WithMany().HasForeignKey(x => x.IDClient);
             modelBuilder.Entity<Card>().HasOne(x => x.Client).WithMany(x => x.Card).HasForeignKey(x => x.IDHolder);

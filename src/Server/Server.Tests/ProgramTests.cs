@@ -62,5 +62,33 @@ namespace Server.Tests {
             Assert.Equal("""{"CarID":2,"CarNumber":"В456ОР99","VolumeTank":50,"CardOfCars":[{"CardID":1,"NumberCard":"5555","CardExpDate":"01/29","Balance":100.5,"IDCardType":2,"IDCardIssuer":1,"CardHolder":"Петров Пётр"},{"CardID":2,"NumberCard":"777","CardExpDate":null,"Balance":10.0,"IDCardType":3,"IDCardIssuer":null,"CardHolder":"Петров Пётр"}]}""",
                 server.Post("FindOrAddCar", """{"CarNumber":"В456ОР99"}"""));
         }
+
+        static string Payment(int cardID, string numberCard, int balance, int price, string transactionCode) =>
+            $$$"""{"PriceRefueling":{{{price}}},"Status":true,"TransactionCode":"{{{transactionCode}}}","RootDataOfCard":{"CardID":{{{cardID}}},"NumberCard":"{{{numberCard}}}","CardExpDate":"12/28","Balance":{{{balance}}},"IDCardType":2,"IDCardIssuer":1,"CardHolder":"Иванов Иван"},"RootDataOfRefuling":{"Car":{"CarID":1,"CarNumber":"А123ВС77"},"CurrentFuelID":2,"GasStationID":7,"VolumeFuel":30,"DataOfCamera":{"CarNumber":"А123ВС77"},"KeySession":"s1"}}""";
+
+        [Fact]
+        public void PaymentsStoreTheRefuelingChargeTheCardAndFeedOneBonusCard() {
+            using var server = new ServerProcess();
+            server.AddFuelTypes();
+            server.Post("setStation", """{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":2,"AmountOfFuel":500,"Price":55}]}""");
+            server.Query("INSERT INTO RefuelingColumn VALUES (1, 7); INSERT INTO RefuelingGun VALUES (1, 1, 2);");
+            server.Post("FindOrAddCar", """{"CarNumber":"А123ВС77"}""");
+
+            Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(0, "4111111111111111", 5000, 1650, "T1")));
+            Assert.Equal("1|1|30|1|s1|1", server.Query("SELECT * FROM Refueling"));
+            Assert.Equal("1|А123ВС77", server.Query("SELECT * FROM DataOfCamera"));
+            Assert.Equal("1|1|1|1650.0|1|T1", server.Query("SELECT * FROM Payment"));
+            Assert.Equal("1|12/28|3350.0|2|1\n2||10.0|3|1", server.Query("SELECT CardID, CardExpDate, Balance, IDCardType, IDHolder FROM Card"));
+            Assert.Equal("1|Иванов|Иван", server.Query("SELECT * FROM Client"));
+            Assert.Equal("1|А123ВС77||1", server.Query("SELECT * FROM Car"));
+            Assert.Equal("470", server.Query("SELECT AmountOfFuel FROM FuelTypeOnGasStation"));
+
+            Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(1, "4111111111111111", 3350, 1000, "T2")));
+            Assert.Equal("1|2350.0|2\n2|80.5|3", server.Query("SELECT CardID, Balance, IDCardType FROM Card"));
+
+            Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(0, "5222222222222222", 3000, 500, "T3")));
+            Assert.Equal("1|2350.0|2\n2|155.5|3\n3|2500.0|2", server.Query("SELECT CardID, Balance, IDCardType FROM Card"));
+            Assert.Contains("\"Balance\":155.5,\"IDCardType\":3,", server.Post("FindOrAddCar", """{"CarNumber":"А123ВС77"}"""));
+        }
     }
 }

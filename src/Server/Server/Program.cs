@@ -286,7 +286,7 @@ namespace Server
 
                         var FindClient = db.Client.FirstOrDefault(x => x.LastName == LastName && x.Name == Name);
 
-                        Payment payment = new Payment() { IDRefueling = refueling.RefuelingID, PriceRefueling = dataOfPayment.PriceRefueling, Status = dataOfPayment.Status, TransactionCode = dataOfPayment.TransactionCode, Card = card ?? new Card() { NumberCard = dataOfPayment.RootDataOfCard.NumberCard, CardExpDate = dataOfPayment.RootDataOfCard.CardExpDate, Balance = dataOfPayment.RootDataOfCard.Balance - dataOfPayment.PriceRefueling, IDCardType = dataOfPayment.RootDataOfCard.IDCardType, IDCardIssuer=dataOfPayment.RootDataOfCard.IDCardIssuer, Client = FindClient ?? new Client() {LastName = LastName, Name=Name } } };
+                        Payment payment = new Payment() { Refueling = refueling, PriceRefueling = dataOfPayment.PriceRefueling, Status = dataOfPayment.Status, TransactionCode = dataOfPayment.TransactionCode, Card = card ?? new Card() { NumberCard = dataOfPayment.RootDataOfCard.NumberCard, CardExpDate = dataOfPayment.RootDataOfCard.CardExpDate, Balance = dataOfPayment.RootDataOfCard.Balance - dataOfPayment.PriceRefueling, IDCardType = dataOfPayment.RootDataOfCard.IDCardType, IDCardIssuer=dataOfPayment.RootDataOfCard.IDCardIssuer, Client = FindClient ?? new Client() {LastName = LastName, Name=Name } } };
                         
                         
                         
@@ -331,13 +331,13 @@ namespace Server
 
 
 
-                                Card card1 = new Card() { NumberCard = NumberCard, CardExpDate = null, Balance = 10, IDCardType = 2, IDCardIssuer=null, IDHolder = FindClient.ClientID };
+                                Card card1 = new Card() { NumberCard = NumberCard, CardExpDate = null, Balance = 10, IDCardType = 3, IDCardIssuer=null, IDHolder = FindClient.ClientID };
 
                                 db.Card.Add(card1);
                             }
                             else
                             {
-                                BonusCard.Balance = BonusCard.Balance + (card.Balance*3/100);
+                                BonusCard.Balance = BonusCard.Balance + (payment.Card.Balance*3/100);
 
                             }
 
