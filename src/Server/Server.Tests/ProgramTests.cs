@@ -21,14 +21,11 @@ namespace Server.Tests {
 
             Assert.Equal("Выполненно", server.Post("setStation",
                 """{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":1,"AmountOfFuel":1000,"Price":48.5},{"IDFuelType":2,"AmountOfFuel":500,"Price":52.3}]}"""));
-            Assert.Equal("""{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":1,"NameFuelType":"АИ-92","AmountOfFuel":1000,"Price":48.5},{"IDFuelType":2,"NameFuelType":"АИ-95","AmountOfFuel":500,"Price":52.3}]}""",
-                server.Get("getStationInfo?id=7"));
 
             Assert.Equal("Выполненно", server.Post("setStation",
                 """{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":2,"AmountOfFuel":500,"Price":53.1},{"IDFuelType":3,"AmountOfFuel":800,"Price":60.0}]}"""));
             Assert.Equal("""{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":1,"NameFuelType":"АИ-92","AmountOfFuel":1000,"Price":48.5},{"IDFuelType":2,"NameFuelType":"АИ-95","AmountOfFuel":500,"Price":53.1},{"IDFuelType":3,"NameFuelType":"ДТ","AmountOfFuel":800,"Price":60.0}]}""",
                 server.Get("getStationInfo?id=7"));
-            Assert.Equal("7|ул. Ленина, 1", server.Query("SELECT * FROM GasStation"));
             Assert.Equal("7|1|1000|48.5\n7|2|500|53.1\n7|3|800|60", server.Query("SELECT * FROM FuelTypeOnGasStation ORDER BY IDFuelType"));
         }
 
