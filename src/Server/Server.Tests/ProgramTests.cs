@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using Xunit;
 
 namespace Server.Tests {
@@ -12,12 +14,17 @@ namespace Server.Tests {
             Assert.Equal("АЗС не найдено", server.Get("getStationInfo?id=999"));
             Assert.Equal("Car|Card|Client|DataOfCamera|FuelType|FuelTypeOnGasStation|GasStation|Payment|Refueling|RefuelingColumn|RefuelingGun",
                 server.Query("SELECT group_concat(name, '|') FROM (SELECT name FROM sqlite_master WHERE type = 'table' AND name <> 'sqlite_sequence' ORDER BY name)"));
+
+            var error = Assert.Throws<AggregateException>(() => server.Get("getStationInfo?id=abc"));
+            Assert.Equal(HttpStatusCode.InternalServerError, ((HttpRequestException)error.InnerException).StatusCode);
+            Assert.Equal("АЗС не найдено", server.Get("getStationInfo?id=999"));
         }
 
         [Fact]
         public void SetStationStoresFuelsAndUpdatesThemInTheSameRun() {
             using var server = new ServerProcess();
             server.AddFuelTypes();
+            Assert.Equal("", server.Post("setStation", """{"GasStationID":9,"Address":"пр. Мира, 5","FuelInCurrentGasStation":[{"IDFuelType":9,"AmountOfFuel":1,"Price":1}]}"""));
 
             Assert.Equal("Выполненно", server.Post("setStation",
                 """{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":1,"AmountOfFuel":1000,"Price":48.5},{"IDFuelType":2,"AmountOfFuel":500,"Price":52.3}]}"""));
@@ -68,11 +75,11 @@ namespace Server.Tests {
             using var server = new ServerProcess();
             server.AddFuelTypes();
             server.Post("setStation", """{"GasStationID":7,"Address":"ул. Ленина, 1","FuelInCurrentGasStation":[{"IDFuelType":2,"AmountOfFuel":500,"Price":55}]}""");
-            server.Query("INSERT INTO RefuelingColumn VALUES (1, 7); INSERT INTO RefuelingGun VALUES (1, 1, 2);");
+            server.Query("INSERT INTO RefuelingColumn VALUES (1, 7), (2, 7); INSERT INTO RefuelingGun VALUES (1, 1, 1), (2, 2, 2);");
             server.Post("FindOrAddCar", """{"CarNumber":"А123ВС77"}""");
 
             Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(0, "4111111111111111", 5000, 1650, "T1")));
-            Assert.Equal("1|1|30|1|s1|1", server.Query("SELECT * FROM Refueling"));
+            Assert.Equal("1|1|30|1|s1|2", server.Query("SELECT * FROM Refueling"));
             Assert.Equal("1|А123ВС77", server.Query("SELECT * FROM DataOfCamera"));
             Assert.Equal("1|1|1|1650.0|1|T1", server.Query("SELECT * FROM Payment"));
             Assert.Equal("1|12/28|3350.0|2|1\n2||10.0|3|1", server.Query("SELECT CardID, CardExpDate, Balance, IDCardType, IDHolder FROM Card"));
@@ -80,12 +87,12 @@ namespace Server.Tests {
             Assert.Equal("1|А123ВС77||1", server.Query("SELECT * FROM Car"));
             Assert.Equal("470", server.Query("SELECT AmountOfFuel FROM FuelTypeOnGasStation"));
 
-            Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(1, "4111111111111111", 3350, 1000, "T2")));
-            Assert.Equal("1|2350.0|2\n2|80.5|3", server.Query("SELECT CardID, Balance, IDCardType FROM Card"));
+            Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(1, "4111111111111111", 3350, 1000, "T2").Replace("Иванов Иван", "IVANOV IVAN")));
+            Assert.Equal("1|2350.0|2\n2|40.0|3", server.Query("SELECT CardID, Balance, IDCardType FROM Card"));
 
             Assert.Equal("Оплата прошла успешно", server.Post("PostDataOfPayment", Payment(0, "5222222222222222", 3000, 500, "T3")));
-            Assert.Equal("1|2350.0|2\n2|155.5|3\n3|2500.0|2", server.Query("SELECT CardID, Balance, IDCardType FROM Card"));
-            Assert.Contains("\"Balance\":155.5,\"IDCardType\":3,", server.Post("FindOrAddCar", """{"CarNumber":"А123ВС77"}"""));
+            Assert.Equal("1|2350.0|2\n2|55.0|3\n3|2500.0|2", server.Query("SELECT CardID, Balance, IDCardType FROM Card"));
+            Assert.Contains("\"Balance\":55.0,\"IDCardType\":3,", server.Post("FindOrAddCar", """{"CarNumber":"А123ВС77"}"""));
         }
     }
 }

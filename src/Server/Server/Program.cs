@@ -29,6 +29,8 @@ namespace Server
             {
                     
                     var context = await httpListener.GetContextAsync();
+                    try
+                    {
                     var request = context.Request;
 
 
@@ -271,7 +273,7 @@ namespace Server
 
                         var dataOfPayment = JsonConvert.DeserializeObject<RootDataOfPayment>(body);
 
-                        var RefuelingColumn = db.RefuelingColumn.FirstOrDefault(x => x.IDGasStation == dataOfPayment.RootDataOfRefuling.GasStationID);
+                        var RefuelingColumn = db.RefuelingColumn.FirstOrDefault(x => x.IDGasStation == dataOfPayment.RootDataOfRefuling.GasStationID && x.RefuelingGun.Any(y => y.IDFuelType == dataOfPayment.RootDataOfRefuling.CurrentFuelID));
                         var RefulingGun = db.RefuelingGun.FirstOrDefault(x => x.IDFuelType == dataOfPayment.RootDataOfRefuling.CurrentFuelID && x.IDRefuelingColumn == RefuelingColumn.RefuelingColumnID);
 
 
@@ -304,7 +306,7 @@ namespace Server
 
                         db.SaveChanges();
 
-                        FindClient = db.Client.FirstOrDefault(x => x.LastName == LastName && x.Name == Name);
+                        FindClient = payment.Card.Client;
 
                         var car = db.Car.Find(dataOfPayment.RootDataOfRefuling.Car.CarID);
 
@@ -337,7 +339,7 @@ namespace Server
                             }
                             else
                             {
-                                BonusCard.Balance = BonusCard.Balance + (payment.Card.Balance*3/100);
+                                BonusCard.Balance = BonusCard.Balance + (payment.PriceRefueling*3/100);
 
                             }
 
@@ -355,6 +357,13 @@ namespace Server
                         toSend.Write(buffer, 0, buffer.Length);
                         toSend.Close();
                         Console.WriteLine("Оплата прошла успешно");
+                    }
+                    }
+                    catch (Exception)
+                    {
+                        db.ChangeTracker.Clear();
+                        context.Response.StatusCode = 500;
+                        context.Response.Close();
                     }
 
             }
