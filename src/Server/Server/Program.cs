@@ -54,16 +54,16 @@ namespace Server
                             companyList.Add(new RootFuelInStation { GasStationID = item.IDGasStation, Address = item.GasStation.Address, Price = item.Price });
                         }
 
-                        string r = JsonConvert.SerializeObject(companyList);
+                        string answer = JsonConvert.SerializeObject(companyList);
 
 
-                        var buffer = Encoding.UTF8.GetBytes(r);
+                        var buffer = Encoding.UTF8.GetBytes(answer);
 
                         response.ContentLength64 = buffer.Length;
                         var toSend = response.OutputStream;
                         toSend.Write(buffer, 0, buffer.Length);
                         toSend.Close();
-                        Console.WriteLine($"{r}");
+                        Console.WriteLine($"{answer}");
                     }
 
                     if (request.RawUrl.Contains("/getStationInfo?id") && request.HttpMethod == "GET")
@@ -126,10 +126,10 @@ namespace Server
                         var body = await stream.ReadToEndAsync();
 
 
-                        var genericDataContract2 = JsonConvert.DeserializeObject<RootDataOfGasStation>(body);
+                        var dataOfGasStation = JsonConvert.DeserializeObject<RootDataOfGasStation>(body);
 
 
-                        var FindGasStation = db.GasStation.Find(genericDataContract2.GasStationID);
+                        var FindGasStation = db.GasStation.Find(dataOfGasStation.GasStationID);
 
 
                         if (FindGasStation == null)
@@ -137,13 +137,13 @@ namespace Server
                             GasStation gasStation = new GasStation()
                             {
 
-                                GasStationID = genericDataContract2.GasStationID,
-                                Address = genericDataContract2.Address
+                                GasStationID = dataOfGasStation.GasStationID,
+                                Address = dataOfGasStation.Address
                             
                             
                             };
                             db.GasStation.Add(gasStation);
-                            foreach (var item in genericDataContract2.FuelInCurrentGasStation)
+                            foreach (var item in dataOfGasStation.FuelInCurrentGasStation)
                             {
                                 FuelTypeOnGasStation FuelTypeOnGasStation = new FuelTypeOnGasStation()
                                 {
@@ -160,9 +160,9 @@ namespace Server
                         else
                         {
 
-                            FindGasStation.GasStationID = genericDataContract2.GasStationID;
-                            FindGasStation.Address = genericDataContract2.Address;
-                            foreach (var item in genericDataContract2.FuelInCurrentGasStation)
+                            FindGasStation.GasStationID = dataOfGasStation.GasStationID;
+                            FindGasStation.Address = dataOfGasStation.Address;
+                            foreach (var item in dataOfGasStation.FuelInCurrentGasStation)
                             {
 
 
@@ -209,12 +209,12 @@ namespace Server
                         var stream = new System.IO.StreamReader(request.InputStream, Encoding.UTF8);
                         var body = await stream.ReadToEndAsync();
 
-                        var genericDataContract = JsonConvert.DeserializeObject<DataOfCamera>(body);
-                        var FindCar = db.Car.FirstOrDefault(x => x.CarNumber == genericDataContract.CarNumber);
+                        var dataOfCamera = JsonConvert.DeserializeObject<DataOfCamera>(body);
+                        var FindCar = db.Car.FirstOrDefault(x => x.CarNumber == dataOfCamera.CarNumber);
                         RootDataOfCar dataOfCar = new RootDataOfCar();
                         if (FindCar == null)
                         {
-                            Car car = new Car() { CarNumber = genericDataContract.CarNumber, VolumeTank = null, IDClient = null };
+                            Car car = new Car() { CarNumber = dataOfCamera.CarNumber, VolumeTank = null, IDClient = null };
 
                             db.Car.Add(car);
                             db.SaveChanges();
